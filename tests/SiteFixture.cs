@@ -1,0 +1,62 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Chrome;
+using Xunit;
+
+// 以 README 的启动命令 (example/start) 在空闲端口启动示例站点, 并共用一个 Chromium
+public sealed class SiteFixture : IDisposable
+{
+    public readonly string Url, ExampleDir;
+    public readonly HttpClient Http = new();
+    public readonly ChromeDriver Driver;
+    readonly Process site;
+
+    public SiteFixture()
+    {
+        var dir = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(dir, "example", "start"))) dir = Path.GetDirectoryName(dir)!;
+        ExampleDir = Path.Combine(dir, "example");
+        var start = new ProcessStartInfo("bash", Path.Combine(ExampleDir, "start"));
+        var port = FreePort();
+        start.Environment["PORT"] = port.ToString();
+        start.Environment["FASTCGI_PORT"] = FreePort().ToString();
+        Url = $"http://127.0.0.1:{port}/Default.aspx";
+        site = Process.Start(start)!;
+        Until(() => Http.GetAsync(Url).Result.IsSuccessStatusCode, 300);
+        var options = new ChromeOptions { BinaryLocation = "/usr/bin/chromium" };
+        options.AddArguments("--headless=new", "--no-sandbox", "--disable-gpu", "--no-first-run", "--disable-background-networking",
+            "--disable-component-update", "--disable-sync", "--window-size=1200,900");
+        Driver = new ChromeDriver(ChromeDriverService.CreateDefaultService("/usr/bin", "chromedriver"), options);
+    }
+
+    static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    public static void Until(Func<bool> condition, int seconds = 10)
+    {
+        for (var end = DateTime.Now.AddSeconds(seconds); ; Thread.Sleep(200))
+        {
+            try { if (condition()) return; }
+            catch (Exception) when (DateTime.Now < end) { continue; }
+            if (DateTime.Now > end) throw new TimeoutException("condition not met");
+        }
+    }
+
+    public void Dispose()
+    {
+        Driver.Quit();
+        site.Kill(true);
+        site.WaitForExit();
+    }
+}
+
+[CollectionDefinition("site")]
+public class SiteCollection : ICollectionFixture<SiteFixture> { }
