@@ -14,9 +14,9 @@ public class BrowserTests(SiteFixture site)
 
     long Count(string selector) => (long)Js($"return CalreNo_WebResources._EditorDocument.querySelectorAll(\"{selector}\").length;");
 
-    void Open()
+    void Open(string page = "Default")
     {
-        Driver.Navigate().GoToUrl(site.Url);
+        Driver.Navigate().GoToUrl(site.Url.Replace("Default", page));
         SiteFixture.Until(() => (bool)Js("return typeof CalreNo_History == 'object' && CalreNo_History.index >= 0;"));
     }
 
@@ -220,5 +220,19 @@ public class BrowserTests(SiteFixture site)
             Driver.FindElement(By.Id("ok")).Click();
         });
         Assert.Equal("<a href=\"/upfiles/说明.txt\">说明.txt</a>", EditorHtml());
+    }
+
+    [Fact]
+    public void DisabledUploadLeavesOnlyTheAddress()
+    {
+        Open("Options");
+        Click("插入图片");
+        InDialog(() =>
+        {
+            Assert.False(Driver.FindElement(By.Id("local")).Enabled);
+            Assert.False(Driver.FindElement(By.Id("upframe")).Displayed);
+            Assert.True(Driver.FindElement(By.Id("net")).Selected);
+            Driver.FindElement(By.Id("ok")).Click();
+        });
     }
 }

@@ -6,14 +6,14 @@ using Xunit;
 [Collection("site")]
 public class ServerTests(SiteFixture site)
 {
-    string Get(string url) => site.Http.GetStringAsync(url).Result;
+    Task<string> Get(string url) => site.Http.GetStringAsync(url);
 
     static string Field(string html, string name) => WebUtility.HtmlDecode(Regex.Match(html, $"name=\"{name}\" id=\"{name}\" value=\"([^\"]*)\"").Groups[1].Value);
 
     [Fact]
-    public void PageRendersEditorScriptsAndSetsUpServer()
+    public async Task PageRendersEditorScriptsAndSetsUpServer()
     {
-        var html = Get(site.Url);
+        var html = await Get(site.Url);
         var head = html[..html.IndexOf("</head>")];
         Assert.Equal(8, Regex.Matches(head, "<script src='/WebResource.axd").Count);
         Assert.Single(Regex.Matches(head, "<link rel=\"stylesheet\" type=\"text/css\" href=\"/WebResource.axd"));
@@ -25,40 +25,46 @@ public class ServerTests(SiteFixture site)
         Assert.True(Directory.Exists(Path.Combine(site.ExampleDir, "upimage")) && Directory.Exists(Path.Combine(site.ExampleDir, "upfiles")));
     }
 
+    [Fact]
+    public async Task BadSavePathIsReported()
+    {
+        Assert.StartsWith("图片保存目录设置有错误，请检测您的设置！<br/>", await Get(site.Url.Replace("Default", "Options")));
+    }
+
     [Theory]
     [InlineData("<script src='([^']+)'", "text/javascript")]
     [InlineData("<link rel=\"stylesheet\" type=\"text/css\" href=\"([^\"]+)\"", "text/css")]
     [InlineData("ShowDialog\\('([^&]+&[^&]+)&", "text/html")]
     [InlineData("class=\"calreno_toolbar_toolimg\" src=\"([^\"]+)\"", "image/gif")]
     [InlineData("background=\"([^\"]+)\"", "image/jpeg")]
-    public void ResourcesAreServedWithTheirType(string pattern, string type)
+    public async Task ResourcesAreServedWithTheirType(string pattern, string type)
     {
-        var url = Regex.Match(Get(site.Url), pattern).Groups[1].Value;
-        var response = site.Http.GetAsync(new Uri(new Uri(site.Url), url)).Result;
+        var url = Regex.Match(await Get(site.Url), pattern).Groups[1].Value;
+        var response = await site.Http.GetAsync(new Uri(new Uri(site.Url), url));
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         Assert.Equal(type, response.Content.Headers.ContentType!.MediaType);
-        Assert.True(response.Content.ReadAsByteArrayAsync().Result.Length > 0);
+        Assert.NotEmpty(await response.Content.ReadAsByteArrayAsync());
     }
 
     [Fact]
-    public void PostbackFiresSubmitAndHandsTheTextBack()
+    public async Task PostbackFiresSubmitAndHandsTheTextBack()
     {
         var encoded = Uri.EscapeDataString("<b>粗体</b> & \"引号\"");
-        var response = site.Http.PostAsync(site.Url, new FormUrlEncodedContent(new Dictionary<string, string>
+        var response = await (await site.Http.PostAsync(site.Url, new FormUrlEncodedContent(new Dictionary<string, string>
         {
-            ["__VIEWSTATE"] = Field(Get(site.Url), "__VIEWSTATE"),
+            ["__VIEWSTATE"] = Field(await Get(site.Url), "__VIEWSTATE"),
             ["editor"] = "",
             ["mellevio_com_cn_CalreNo_content"] = encoded,
-        })).Result.Content.ReadAsStringAsync().Result;
+        }))).Content.ReadAsStringAsync();
         Assert.Contains("<pre id=\"result\">&lt;b&gt;粗体&lt;/b&gt; &amp; &quot;引号&quot;</pre>", response);
         Assert.Contains($"CalreNo_WebResources.bodyStr = decodeURIComponent(\"{encoded}\");", response);
     }
 
     [Fact]
-    public void GeneratedUploadPageSavesTheFile()
+    public async Task GeneratedUploadPageSavesTheFile()
     {
         var url = new Uri(new Uri(site.Url), "UploadImage.aspx?s=~/upimage&f=.gif").ToString();
-        var page = Get(url);
+        var page = await Get(url);
         var form = new MultipartFormDataContent
         {
             { new StringContent(Field(page, "__VIEWSTATE")), "__VIEWSTATE" },
@@ -66,7 +72,7 @@ public class ServerTests(SiteFixture site)
             { new StringContent("上传"), "btnUp" },
             { new ByteArrayContent("GIF89a"u8.ToArray()), "fuImg", "a.gif" },
         };
-        var response = site.Http.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result;
+        var response = await (await site.Http.PostAsync(url, form)).Content.ReadAsStringAsync();
         var path = Regex.Match(response, "parent\\.uploaded\\(\"(/upimage/\\d+\\.gif)\"\\);").Groups[1].Value;
         Assert.True(File.Exists(site.ExampleDir + path), response);
         Assert.Contains("parent.ClickRadio(\"net\");", response);

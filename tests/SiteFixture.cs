@@ -23,6 +23,9 @@ public sealed class SiteFixture : IDisposable
         start.Environment["PORT"] = port.ToString();
         start.Environment["FASTCGI_PORT"] = FreePort().ToString();
         Url = $"http://127.0.0.1:{port}/Default.aspx";
+        // 上传关闭且保存路径无效的页面
+        File.WriteAllText(Path.Combine(ExampleDir, "Options.aspx"), "<%@ Page Language=\"C#\" %>\n<%@ Register Assembly=\"CalreNo\" Namespace=\"mellevio.com.cn\" TagPrefix=\"cc\" %>\n"
+            + "<html><head runat=\"server\"></head><body><form runat=\"server\"><cc:CalreNo ID=\"editor\" runat=\"server\" DisableFileUpload=\"true\" ImageFileSavePath=\"~/Default.aspx/x\" /></form></body></html>");
         site = Process.Start(start)!;
         Until(() => Http.GetAsync(Url).Result.IsSuccessStatusCode, 300);
         var options = new ChromeOptions { BinaryLocation = "/usr/bin/chromium" };
@@ -55,6 +58,7 @@ public sealed class SiteFixture : IDisposable
         Driver.Quit();
         site.Kill(true);
         site.WaitForExit();
+        File.Delete(Path.Combine(ExampleDir, "Options.aspx"));
     }
 }
 
