@@ -88,6 +88,7 @@ public class BrowserTests(SiteFixture site)
         Assert.False(Driver.FindElement(By.Id("mellevio_com_cn_editarea")).Displayed);
         Assert.Equal("<i>abc</i>", Js("return CalreNo_WebResources._EditorDocument.body.innerText;"));
         Type(Keys.Control + "a" + Keys.Null + "<u>源码</u>");
+        Assert.Equal(Uri.EscapeDataString("<u>源码</u>"), Js("getEditorBody(); return document.getElementsByName('mellevio_com_cn_CalreNo_content')[0].value;"));
         Driver.FindElement(By.CssSelector("img[onclick*=\"'Design'\"]")).Click();
         Assert.True(Driver.FindElement(By.Id("mellevio_com_cn_editarea")).Displayed);
         Assert.Equal("<u>源码</u>", EditorHtml());
@@ -141,10 +142,12 @@ public class BrowserTests(SiteFixture site)
         InDialog(() => Driver.FindElement(By.Id("ok")).Click());
         Assert.Equal(2, Count("tr"));
         Assert.Equal(4, Count("td"));
+        Js("CalreNo_WebResources._EditorDocument.querySelector('td').textContent = '甲';");
         CaretInCell();
         Menu("表格", "在下方插入行");
         Menu("表格", "在左侧插入列");
         Assert.Equal(9, Count("td"));
+        Assert.Equal("甲", Js("return CalreNo_WebResources._EditorDocument.querySelector('table').rows[0].cells[1].textContent;"));
         Menu("表格", "删除行");
         Assert.Equal(2, Count("tr"));
         Assert.Equal(6, Count("td"));

@@ -56,8 +56,8 @@ public sealed class SiteFixture : IDisposable
     public void Dispose()
     {
         Driver.Quit();
-        site.Kill(true);
-        site.WaitForExit();
+        Process.Start("kill", site.Id.ToString()).WaitForExit();//start 脚本收到 TERM 时结束两个服务
+        if (!site.WaitForExit(20000)) site.Kill(true);
         File.Delete(Path.Combine(ExampleDir, "Options.aspx"));
     }
 }
