@@ -89,6 +89,9 @@ public class BrowserTests(SiteFixture site)
         Assert.Equal("<i>abc</i>", Js("return CalreNo_WebResources._EditorDocument.body.innerText;"));
         Type(Keys.Control + "a" + Keys.Null + "<u>源码</u>");
         Assert.Equal(Uri.EscapeDataString("<u>源码</u>"), Js("getEditorBody(); return document.getElementsByName('mellevio_com_cn_CalreNo_content')[0].value;"));
+        Type(Keys.Control + "z");
+        Assert.Equal("<i>abc</i>", Js("return CalreNo_WebResources._EditorDocument.body.innerText;"));
+        Type(Keys.Control + "y");
         Driver.FindElement(By.CssSelector("img[onclick*=\"'Design'\"]")).Click();
         Assert.True(Driver.FindElement(By.Id("mellevio_com_cn_editarea")).Displayed);
         Assert.Equal("<u>源码</u>", EditorHtml());

@@ -1,9 +1,9 @@
-// 编辑历史: 每一步保存编辑区的 HTML
+// 编辑历史: 每一步保存编辑区的 HTML (代码模式下为源码)
 var CalreNo_History = { steps: [], index: -1 };
 
 // 内容与当前一步不同时记为新的一步, 并丢弃可恢复的步骤
 function saveHistory() {
-    var history = CalreNo_History, html = CalreNo_WebResources._EditorDocument.body.innerHTML;
+    var history = CalreNo_History, html = getEditorHtml();
     if (history.steps[history.index] == html) return;
     history.steps.length = history.index + 1;
     history.steps.push(html);
@@ -17,5 +17,6 @@ function goHistory(step) {
     var index = history.index + step;
     if (index < 0 || index >= history.steps.length) return;
     history.index = index;
-    CalreNo_WebResources._EditorDocument.body.innerHTML = history.steps[index];
+    var body = CalreNo_WebResources._EditorDocument.body;
+    if (CalreNo_WebResources.editMode == "Html") body.innerText = history.steps[index]; else body.innerHTML = history.steps[index];
 }

@@ -3,7 +3,7 @@ function CalreNo_onkeydown(e) {
     if (e.ctrlKey && (e.keyCode == 90 || e.keyCode == 89)) {
         e.preventDefault();
         goHistory(e.keyCode == 90 ? -1 : 1);
-    } else if (e.ctrlKey || e.key.length > 1 || e.key == " ") {
+    } else if (e.ctrlKey || e.key == " " || (e.key.length > 1 && ["Shift", "Alt", "CapsLock"].indexOf(e.key) < 0)) {
         saveHistory();
     }
 }
