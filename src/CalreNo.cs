@@ -184,6 +184,7 @@ namespace mellevio.com.cn
             code += "string ticks= System.DateTime.Now.Ticks.ToString();";
             code += "try{";
             code += "string fileType = fuImg.FileName.Substring(fuImg.FileName.LastIndexOf(\".\"));";
+            code += "if (Application[\"CalreNo\" + savePath + \"|\" + Request.QueryString[\"f\"]] == null || Array.IndexOf(filter.Split('|'), fileType.ToLower()) < 0 && Array.IndexOf(filter.Split('|'), \"*.*\") < 0) throw new Exception(\"文件类型或保存位置无效\");";
             code += "fuImg.SaveAs(Server.MapPath(savePath)+\"/\"+ticks+fileType);";
             code += "Response.Write(\"<script>parent.uploaded(\\\"\"+((Server.MapPath(savePath).Replace(Request.PhysicalApplicationPath, \"\\\\\").Replace(\"\\\\\",\"\\\\\\\\\")+\"\\\\\\\\\"+ticks+fileType).Replace(\"\\\\\\\\\",\"/\"))+\"\\\");<&script>\".Replace(\"&\",\"/\"));";
             code += "isUploaded=true;";
@@ -215,7 +216,7 @@ namespace mellevio.com.cn
 
             code += "str += \"var index = pathstr.lastIndexOf(\\\".\\\");\";";
             code += "str += \"var currentFileType = (pathstr.substring(index, len)).toLowerCase();\";";
-            code += "str += \"var filter =\\\"\"+filter+\"\\\";\";";
+            code += "str += \"var filter =\\\"\"+HttpUtility.JavaScriptStringEncode(filter)+\"\\\";\";";
 
             code += "str += \"var types = filter.split(\\\"|\\\");\";";
 
@@ -280,7 +281,7 @@ namespace mellevio.com.cn
             set { editingAreaWidth = value; }
         }
 
-        private string editingAreaHeight = "300px%";
+        private string editingAreaHeight = "300px";
         /// <summary>
         /// 文本编辑区域高度
         /// </summary>
@@ -311,7 +312,7 @@ namespace mellevio.com.cn
 
             set
             {
-                ViewState["Text"] = value;
+                ViewState["Text"] = HttpUtility.UrlEncode(value)?.Replace("+", "%20");//存为客户端 decodeURIComponent 可解的编码
             }
         }
 
@@ -427,7 +428,7 @@ namespace mellevio.com.cn
             }
         }
 
-        public static EditorStyles editorStyle = EditorStyles.officeXP;
+        public EditorStyles editorStyle = EditorStyles.officeXP;
         private string urlPath = "";
         /// <summary>
         /// 编辑器外观
@@ -437,8 +438,8 @@ namespace mellevio.com.cn
         [TypeConverter(typeof(EnumConverter))]
         public EditorStyles EditorStyle
         {
-            get { return CalreNo.editorStyle; }
-            set { CalreNo.editorStyle = value; }
+            get { return editorStyle; }
+            set { editorStyle = value; }
         }
         #endregion
 
@@ -750,7 +751,7 @@ namespace mellevio.com.cn
         protected override void Render(HtmlTextWriter writer)
         {
             StringBuilder strbuilder = new StringBuilder();
-            strbuilder.Append("<div class=\".calreno_controlStyle+\"  width=\"" + EditingAreaWidth + "\">");
+            strbuilder.Append("<div class=\"calreno_controlStyle\"  width=\"" + EditingAreaWidth + "\">");
             strbuilder.Append(CreateToolbar());//创建工具栏
 
             strbuilder.Append("<input type=\"hidden\"  name=\"mellevio_com_cn_CalreNo_content\" value=\"\"/>");
@@ -781,7 +782,7 @@ namespace mellevio.com.cn
             strbuilder.Append("var CalreNo_WebResources=new Object();");
             strbuilder.Append("CalreNo_WebResources._EditorWindow=document.getElementById(\"" + UniqueID + "_EditorWindow\").contentWindow;");
             strbuilder.Append("CalreNo_WebResources._EditorDocument=CalreNo_WebResources._EditorWindow.document;");
-            strbuilder.Append("CalreNo_WebResources.bodyStr = decodeURIComponent(\"" + (string)ViewState["Text"] + "\");");
+            strbuilder.Append("CalreNo_WebResources.bodyStr = decodeURIComponent(\"" + HttpUtility.JavaScriptStringEncode((string)ViewState["Text"]) + "\");");
             strbuilder.Append("CalreNo_WebResources.editMode=\"" + this.EditMode + "\";");
             strbuilder.Append("CalreNo_WebResources.disableFileUpload=\"" + this.disableFileUpload + "\";");
             strbuilder.Append("CalreNo_WebResources.ColorSelectPanel=\"" + GetWebResourceUri(ColorSelectPanel) + "\";");
@@ -853,6 +854,8 @@ namespace mellevio.com.cn
             urlPath = Page.Request.Url.AbsolutePath.Substring(0, Page.Request.Url.AbsolutePath.LastIndexOf("/"));
             InitImageFileSavePath();//每次CLICK都初始化保存照片的目录
             InitFileSavePath();//每次CLICK都初始化保存文件的目录
+            Page.Application["CalreNo" + ImageFileSavePath + "|" + ImageFileType] = true;//登记上传目录与类型, 上传程序据此核对
+            Page.Application["CalreNo" + FileSavePath + "|" + FileType] = true;
             CreateUpImageProgram();//创建文件上传程序
         }
 
@@ -866,7 +869,7 @@ namespace mellevio.com.cn
 
         public bool LoadPostData(string postDataKey, NameValueCollection postCollection)
         {
-            this.Text=postCollection["mellevio_com_cn_CalreNo_content"];
+            this.Text=HttpUtility.UrlDecode(postCollection["mellevio_com_cn_CalreNo_content"]);
             return true;
         }
 

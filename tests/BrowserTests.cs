@@ -63,6 +63,16 @@ public class BrowserTests(SiteFixture site)
         Assert.Equal("<b>保存</b>", Driver.FindElement(By.Id("result")).Text);
         SiteFixture.Until(() => (bool)Js("return CalreNo_History.index >= 0;"));
         Assert.Equal("<b>保存</b>", EditorHtml());
+        Js("document.getElementsByName('mellevio_com_cn_CalreNo_content')[0].value = 'a\"b'; document.forms[0].submit();");
+        SiteFixture.Until(() => Driver.FindElement(By.Id("result")).Text == "a\"b" && EditorHtml() == "a\"b");
+    }
+
+    [Fact]
+    public void TextSetInCodeIsShownAsWritten()
+    {
+        Open("Options");
+        Assert.Equal("50% + 1", EditorHtml());
+        Assert.Equal("50% + 1", Driver.FindElement(By.Id("text")).Text);
     }
 
     [Fact]

@@ -49,32 +49,42 @@ public class ServerTests(SiteFixture site)
     [Fact]
     public async Task PostbackFiresSubmitAndHandsTheTextBack()
     {
-        var encoded = Uri.EscapeDataString("<b>粗体</b> & \"引号\"");
+        var text = "<b>粗体</b> & \"引号\"";
         var response = await (await site.Http.PostAsync(site.Url, new FormUrlEncodedContent(new Dictionary<string, string>
         {
             ["__VIEWSTATE"] = Field(await Get(site.Url), "__VIEWSTATE"),
             ["editor"] = "",
-            ["mellevio_com_cn_CalreNo_content"] = encoded,
+            ["mellevio_com_cn_CalreNo_content"] = Uri.EscapeDataString(text),
         }))).Content.ReadAsStringAsync();
         Assert.Contains("<pre id=\"result\">&lt;b&gt;粗体&lt;/b&gt; &amp; &quot;引号&quot;</pre>", response);
-        Assert.Contains($"CalreNo_WebResources.bodyStr = decodeURIComponent(\"{encoded}\");", response);
+        Assert.Equal(text, Uri.UnescapeDataString(Regex.Match(response, "bodyStr = decodeURIComponent\\(\"([^\"]*)\"\\);").Groups[1].Value));
     }
 
     [Fact]
     public async Task GeneratedUploadPageSavesTheFile()
     {
-        var url = new Uri(new Uri(site.Url), "UploadImage.aspx?s=~/upimage&f=.gif").ToString();
+        var response = await Upload(".gif|.bmp|.jpg|.png", "a.gif");
+        var path = Regex.Match(response, "parent\\.uploaded\\(\"(/upimage/\\d+\\.gif)\"\\);").Groups[1].Value;
+        Assert.True(File.Exists(site.ExampleDir + path), response);
+        Assert.Contains("parent.ClickRadio(\"net\");", response);
+        // 服务端按控件设置的目录与类型核对, 不信请求里的 f
+        foreach (var (filter, name) in new[] { (".gif|.bmp|.jpg|.png", "a.txt"), (".txt", "a.txt") })
+            Assert.Contains("文件类型或保存位置无效", await Upload(filter, name));
+        Assert.Empty(Directory.GetFiles(Path.Combine(site.ExampleDir, "upimage"), "*.txt"));
+        Assert.Contains("var filter =\"a\\\"b\";", await Get(new Uri(new Uri(site.Url), "UploadImage.aspx?f=a%22b").ToString()));
+    }
+
+    async Task<string> Upload(string filter, string name)
+    {
+        var url = new Uri(new Uri(site.Url), "UploadImage.aspx?s=~/upimage&f=" + Uri.EscapeDataString(filter)).ToString();
         var page = await Get(url);
         var form = new MultipartFormDataContent
         {
             { new StringContent(Field(page, "__VIEWSTATE")), "__VIEWSTATE" },
             { new StringContent(Field(page, "__EVENTVALIDATION")), "__EVENTVALIDATION" },
             { new StringContent("上传"), "btnUp" },
-            { new ByteArrayContent("GIF89a"u8.ToArray()), "fuImg", "a.gif" },
+            { new ByteArrayContent("GIF89a"u8.ToArray()), "fuImg", name },
         };
-        var response = await (await site.Http.PostAsync(url, form)).Content.ReadAsStringAsync();
-        var path = Regex.Match(response, "parent\\.uploaded\\(\"(/upimage/\\d+\\.gif)\"\\);").Groups[1].Value;
-        Assert.True(File.Exists(site.ExampleDir + path), response);
-        Assert.Contains("parent.ClickRadio(\"net\");", response);
+        return await (await site.Http.PostAsync(url, form)).Content.ReadAsStringAsync();
     }
 }

@@ -23,9 +23,10 @@ public sealed class SiteFixture : IDisposable
         start.Environment["PORT"] = port.ToString();
         start.Environment["FASTCGI_PORT"] = FreePort().ToString();
         Url = $"http://127.0.0.1:{port}/Default.aspx";
-        // 上传关闭且保存路径无效的页面
+        // 上传关闭, 保存路径无效, 代码设置 Text 的页面
         File.WriteAllText(Path.Combine(ExampleDir, "Options.aspx"), "<%@ Page Language=\"C#\" %>\n<%@ Register Assembly=\"CalreNo\" Namespace=\"mellevio.com.cn\" TagPrefix=\"cc\" %>\n"
-            + "<html><head runat=\"server\"></head><body><form runat=\"server\"><cc:CalreNo ID=\"editor\" runat=\"server\" DisableFileUpload=\"true\" ImageFileSavePath=\"~/Default.aspx/x\" /></form></body></html>");
+            + "<html><head runat=\"server\"></head><body><form runat=\"server\"><cc:CalreNo ID=\"editor\" runat=\"server\" DisableFileUpload=\"true\" ImageFileSavePath=\"~/Default.aspx/x\" Text=\"50% + 1\" />"
+            + "<pre id=\"text\"><%= Server.HtmlEncode(editor.Text) %></pre></form></body></html>");
         site = Process.Start(start)!;
         Until(() => Http.GetAsync(Url).Result.IsSuccessStatusCode, 300);
         var options = new ChromeOptions { BinaryLocation = "/usr/bin/chromium" };
