@@ -416,10 +416,10 @@ namespace mellevio.com.cn
         {
             try
             {
-                string AbsoluteImagePath = Page.Server.MapPath(FileSavePath);
-                if (!Directory.Exists(AbsoluteImagePath))
+                string AbsoluteFilePath = Page.Server.MapPath(FileSavePath);
+                if (!Directory.Exists(AbsoluteFilePath))
                 {
-                    Directory.CreateDirectory(AbsoluteImagePath);
+                    Directory.CreateDirectory(AbsoluteFilePath);
                 }
             }
             catch (Exception e)
@@ -461,18 +461,18 @@ namespace mellevio.com.cn
             return Page.ClientScript.GetWebResourceUrl(this.GetType(), WebResource);
         }
 
-        protected string GetStyle(String ScriptPath)
+        protected string GetStyle(String StylePath)
         {
             //加载样式表
-            string scriptUrl = Page.ClientScript.GetWebResourceUrl(this.GetType(), ScriptPath);
-            return String.Format("<link rel=\"stylesheet\" type=\"text/css\" href=\"{0}\"/>", scriptUrl);
+            string styleUrl = Page.ClientScript.GetWebResourceUrl(this.GetType(), StylePath);
+            return String.Format("<link rel=\"stylesheet\" type=\"text/css\" href=\"{0}\"/>", styleUrl);
         }
 
-        protected string GetHtml(String ScriptPath)
+        protected string GetHtml(String HtmlPath)
         {
             //获取页面资源地址
-            string scriptUrl = Page.ClientScript.GetWebResourceUrl(this.GetType(), ScriptPath);
-            return scriptUrl;
+            string htmlUrl = Page.ClientScript.GetWebResourceUrl(this.GetType(), HtmlPath);
+            return htmlUrl;
         }
 
         protected string GetImage(string path)
