@@ -471,8 +471,7 @@ namespace mellevio.com.cn
         protected string GetHtml(String HtmlPath)
         {
             //获取页面资源地址
-            string htmlUrl = Page.ClientScript.GetWebResourceUrl(this.GetType(), HtmlPath);
-            return htmlUrl;
+            return Page.ClientScript.GetWebResourceUrl(this.GetType(), HtmlPath);
         }
 
         protected string GetImage(string path)
@@ -646,8 +645,7 @@ namespace mellevio.com.cn
         /// <returns></returns>
         private string CreateSeparator_horizontal(string imagePath)
         {
-            string outHtml = "<div style=\"padding:3px 0 3px 0;float:left;\"><img src=\"" + GetImage(imagePath) + "\" /></div>";
-            return outHtml;
+            return "<div style=\"padding:3px 0 3px 0;float:left;\"><img src=\"" + GetImage(imagePath) + "\" /></div>";
         }
 
         /// <summary>
@@ -658,10 +656,7 @@ namespace mellevio.com.cn
         /// <returns></returns>
         private string CreateImgButton(string imagePath, string clientEvent)
         {
-            string outHtml = "";
-
-            outHtml = "<div class=\"calreno_toolbar_tooldiv\" style=\"float:left;\"><img " + clientEvent + " class=\"calreno_toolbar_toolimg\" src=\"" + GetImage(imagePath) + "\" /></div>";
-            return outHtml;
+            return "<div class=\"calreno_toolbar_tooldiv\" style=\"float:left;\"><img " + clientEvent + " class=\"calreno_toolbar_toolimg\" src=\"" + GetImage(imagePath) + "\" /></div>";
         }
 
         /// <summary>
@@ -673,11 +668,7 @@ namespace mellevio.com.cn
         /// <returns></returns>
         private string CreateImgButton(string imagePath, string alt, string clientEvent)
         {
-            string outHtml = "";
-
-            outHtml = "<div class=\"calreno_toolbar_tooldiv\" style=\"float:left;\"><img " + clientEvent + " alt=\"" + alt + "\" class=\"calreno_toolbar_toolimg\" src=\"" + GetImage(imagePath) + "\" /></div>";
-
-            return outHtml;
+            return "<div class=\"calreno_toolbar_tooldiv\" style=\"float:left;\"><img " + clientEvent + " alt=\"" + alt + "\" class=\"calreno_toolbar_toolimg\" src=\"" + GetImage(imagePath) + "\" /></div>";
         }
 
         /// <summary>
@@ -690,11 +681,7 @@ namespace mellevio.com.cn
         /// <returns></returns>
         private string CreateImgButton(string imagePath, string divClassName, string imgClassName, string clientEvent)
         {
-            string outHtml = "";
-
-            outHtml = "<div class=\"" + divClassName + "\" style=\"float:left;\"><img " + clientEvent + " class=\"" + imgClassName + "\" src=\"" + GetImage(imagePath) + "\" /></div>";
-
-            return outHtml;
+            return "<div class=\"" + divClassName + "\" style=\"float:left;\"><img " + clientEvent + " class=\"" + imgClassName + "\" src=\"" + GetImage(imagePath) + "\" /></div>";
         }
 
         /// <summary>
@@ -708,11 +695,7 @@ namespace mellevio.com.cn
         /// <returns></returns>
         private string CreateImgButton(string imagePath, string divClassName, string imgClassName, string style, string clientEvent)
         {
-            string outHtml = "";
-
-            outHtml = "<div class=\"" + divClassName + "\" style=\"" + style + "\"><img " + clientEvent + " class=\"" + imgClassName + "\" src=\"" + GetImage(imagePath) + "\" /></div>";
-
-            return outHtml;
+            return "<div class=\"" + divClassName + "\" style=\"" + style + "\"><img " + clientEvent + " class=\"" + imgClassName + "\" src=\"" + GetImage(imagePath) + "\" /></div>";
         }
         #endregion
 
@@ -725,9 +708,7 @@ namespace mellevio.com.cn
             string optionHtml = "";
 
             InstalledFontCollection fonts = new InstalledFontCollection();/////已安装的字体集合
-            FontFamily[] array = fonts.Families;/////字体系列
-
-            foreach (FontFamily font in array)
+            foreach (FontFamily font in fonts.Families)
             {
                 optionHtml += string.Format("<option value=\"{0}\">{0}</option>", font.Name);
             }
